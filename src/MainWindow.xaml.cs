@@ -58,7 +58,12 @@ namespace CM100Validator
                     String path = MD5Hash.MD5Hash.GetFileName(networkPath);
                     if (!File.Exists(path)) 
                     { 
-                        File.Create(path).Dispose();
+                        try
+                        {
+                            File.Create(path).Dispose();
+                        }
+                        catch (IOException) { }
+                        catch (UnauthorizedAccessException) { }
                     }
                     Boolean created = MD5Hash.MD5Hash.ByteArrayToFile(path, encryptedFileSum);
                     if (created)
@@ -102,6 +107,10 @@ namespace CM100Validator
                 isValid = (reply.Status == IPStatus.Success);
             }
             catch (PingException) { }
+            finally
+            {
+                pinger.Dispose();
+            }
             return isValid;
         }
         private Boolean ValidateIPAddress(String address)
