@@ -58,12 +58,7 @@ namespace CM100Validator
                     String path = MD5Hash.MD5Hash.GetFileName(networkPath);
                     if (!File.Exists(path)) 
                     { 
-                        try
-                        {
-                            File.Create(path).Dispose();
-                        }
-                        catch (IOException) { }
-                        catch (UnauthorizedAccessException) { }
+                        MD5Hash.MD5Hash.ByteArrayToFile(path, new Byte[0]);
                     }
                     Boolean created = MD5Hash.MD5Hash.ByteArrayToFile(path, encryptedFileSum);
                     if (created)
